@@ -1,0 +1,28 @@
+using System.Windows.Forms;
+
+namespace Player
+{
+    public sealed class VideoPanel : Control
+    {
+        private IMouseMoveNotifier host;
+
+        public VideoPanel()
+        {
+            // Double buffering cuts flicker while the panel repaints.
+            DoubleBuffered = true;
+
+        }
+
+        /// <summary>
+        /// Replaces any earlier host; only one host is kept at a time.
+        /// </summary>
+        public void SetNotifyHost(IMouseMoveNotifier host1)
+        {
+            host = host1;
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+        }
+    }
+}
