@@ -23,6 +23,12 @@ namespace Player
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
+            base.OnMouseMove(e);
+
+            if (host != null)
+            {
+                host.NotifyMouseMove(e);
+            }
         }
     }
 }
