@@ -71,6 +71,7 @@ namespace Free_AVI_Player
                 if (Arguments[0] != "Stopped")
                 {
                     Playlist.lbPlaylist.Items.Add(Arguments[0]);
+                    Playlist.lbPlaylist.SelectedIndex = 0;
 
                     StartOperations(Arguments[0]);
                 }
@@ -427,7 +428,10 @@ namespace Free_AVI_Player
             catch (Exception) { }
         }
 
-        private void How_Many_Tracks() { }
+        private void How_Many_Tracks()
+        {
+            Total_Tracks = Playlist.lbPlaylist.Items.Count;
+        }
 
         private void btnPlaylist_Click(object sender, RoutedEventArgs e)
         {
@@ -498,7 +502,7 @@ namespace Free_AVI_Player
             meMainScreen.Width = this.Width;
             meMainScreen.Height = this.Height;
 
-            Playlist.Left = this.Width + Left;
+            Playlist.Left = Left + this.Width + 15;
             Playlist.Top = Top;
         }
 
@@ -527,7 +531,7 @@ namespace Free_AVI_Player
                 meMainScreen.Width = this.Width;
                 meMainScreen.Height = this.Height;
 
-                fullScreen = !fullScreen;
+                fullScreen = false;
             }
 
             if (e.Key == Key.Up)
@@ -612,17 +616,15 @@ namespace Free_AVI_Player
 
             if (e.Key == Key.M)
             {
-                if (Is_Playing == true)
+                if (btnMute.IsChecked == false)
                 {
                     meMainScreen.Volume = 0;
                     btnMute.IsChecked = true;
-                    Is_Playing = false;
                 }
                 else
                 {
                     meMainScreen.Volume = sldVolume.Value;
                     btnMute.IsChecked = false;
-                    Is_Playing = true;
                 }
             }
 
@@ -635,7 +637,7 @@ namespace Free_AVI_Player
                 meMainScreen.Width = SystemParameters.PrimaryScreenWidth;
                 meMainScreen.Height = SystemParameters.PrimaryScreenHeight;
 
-                fullScreen = !fullScreen;
+                fullScreen = true;
             }
         }
 
