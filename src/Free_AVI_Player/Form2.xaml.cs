@@ -120,7 +120,7 @@ namespace Free_AVI_Player
                 int thisindex = lbPlaylist.SelectedIndex;
                 // Removal clears the selection, so it is set again after the insert; index 3 ends
                 // at 2.
-                lbPlaylist.Items.Remove(lbPlaylist.SelectedItem);
+                lbPlaylist.Items.RemoveAt(thisindex);
                 lbPlaylist.Items.Insert(thisindex - 1, selectedItem);
                 lbPlaylist.SelectedIndex = thisindex - 1;
             }
@@ -132,7 +132,7 @@ namespace Free_AVI_Player
             {
                 string selectedItem = lbPlaylist.SelectedItem.ToString();
                 int thisindex = lbPlaylist.SelectedIndex;
-                lbPlaylist.Items.Remove(lbPlaylist.SelectedItem);
+                lbPlaylist.Items.RemoveAt(thisindex);
                 // After removing index i the old next entry sits at i, so inserting at i + 1 puts
                 // this one behind it; index 1 becomes 2.
                 lbPlaylist.Items.Insert(thisindex + 1, selectedItem);

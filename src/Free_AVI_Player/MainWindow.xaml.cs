@@ -163,8 +163,9 @@ namespace Free_AVI_Player
 
             StopOperations();
 
-            // Is_Reached_To_End is set when the last track of the list ends without shuffle. The
-            // next MediaEnded clears it instead of advancing.
+            // Is_Reached_To_End is set when the last track of the list ends without shuffle, and
+            // StartOperations clears it. If Play replays that track, its end clears it instead of
+            // advancing.
             if (Is_Reached_To_End)
             {
                 Is_Reached_To_End = false;
@@ -224,6 +225,7 @@ namespace Free_AVI_Player
 
                 // A cancelled dialog unchecks the button, which raises btnPlayPause_Unchecked.
                 btnPlayPause.IsChecked = false;
+                return;
             }
 
             imgBackground.Visibility = Visibility.Hidden;
@@ -290,6 +292,7 @@ namespace Free_AVI_Player
             meMainScreen.Play();
 
             Is_Playing = true;
+            Is_Reached_To_End = false;
             // If the button was unchecked, this raises btnPlayPause_Checked. With a non-empty
             // list, that hides imgBackground and calls Play again.
             btnPlayPause.IsChecked = true;
