@@ -110,10 +110,9 @@ namespace Free_AVI_Player
             lbPlaylist.SelectedIndex = thisindex;
         }
 
-        private void btnMoveToTop_Click(object sender, RoutedEventArgs e)
+        private void btnMoveUp_Click(object sender, RoutedEventArgs e)
         {
-            // Moves one place up, not to the top; -1 means nothing is selected, and 0 is already
-            // first.
+            // -1 means nothing is selected, and 0 is already first.
             if (lbPlaylist.SelectedIndex != -1 && lbPlaylist.SelectedIndex != 0)
             {
                 string selectedItem = lbPlaylist.SelectedItem.ToString();
@@ -126,7 +125,7 @@ namespace Free_AVI_Player
             }
         }
 
-        private void btnMoveToBottom_Click(object sender, RoutedEventArgs e)
+        private void btnMoveDown_Click(object sender, RoutedEventArgs e)
         {
             if (lbPlaylist.SelectedIndex != -1 && lbPlaylist.SelectedIndex != lbPlaylist.Items.Count - 1)
             {

@@ -16,9 +16,9 @@ namespace Player
         /// <summary>
         /// Replaces any earlier host; only one host is kept at a time.
         /// </summary>
-        public void SetNotifyHost(IMouseMoveNotifier host1)
+        public void SetNotifyHost(IMouseMoveNotifier notifyHost)
         {
-            host = host1;
+            host = notifyHost;
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
