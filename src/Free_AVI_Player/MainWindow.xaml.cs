@@ -200,9 +200,7 @@ namespace Free_AVI_Player
                 OpenFileDialog dialog = new OpenFileDialog();
                 dialog.Filter = "MKV Videos|*.mkv";
                 dialog.Multiselect = true;
-                bool? result = dialog.ShowDialog();
-
-                if (result == true)
+                if (dialog.ShowDialog() == true)
                 {
                     // The previous list is replaced. A file chosen twice in one selection is added
                     // only once.
@@ -243,9 +241,7 @@ namespace Free_AVI_Player
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "MKV Videos|*.mkv";
             dialog.Multiselect = true;
-            bool? result = dialog.ShowDialog();
-
-            if (result == true)
+            if (dialog.ShowDialog() == true)
             {
                 Playlist.lbPlaylist.Items.Clear();
 
@@ -323,17 +319,13 @@ namespace Free_AVI_Player
 
                 // The slider clamps Value to its range before the cast, and the cast drops
                 // fractions: 12.7 + 5 gives 17.7, which seeks to second 17.
-                int r = (int)sldProgress.Value;
-
-                meMainScreen.Position = new TimeSpan(0, 0, 0, r);
+                meMainScreen.Position = new TimeSpan(0, 0, 0, (int)sldProgress.Value);
             }
             if (e.Delta < 0)
             {
                 sldProgress.Value -= 5;
 
-                int r = (int)sldProgress.Value;
-
-                meMainScreen.Position = new TimeSpan(0, 0, 0, r);
+                meMainScreen.Position = new TimeSpan(0, 0, 0, (int)sldProgress.Value);
             }
         }
 
@@ -563,18 +555,14 @@ namespace Free_AVI_Player
             {
                 sldProgress.Value += 5;
 
-                int r = (int)sldProgress.Value;
-
-                meMainScreen.Position = new TimeSpan(0, 0, 0, r);
+                meMainScreen.Position = new TimeSpan(0, 0, 0, (int)sldProgress.Value);
             }
 
             if (e.Key == Key.Left)
             {
                 sldProgress.Value -= 5;
 
-                int r = (int)sldProgress.Value;
-
-                meMainScreen.Position = new TimeSpan(0, 0, 0, r);
+                meMainScreen.Position = new TimeSpan(0, 0, 0, (int)sldProgress.Value);
             }
 
             if (e.Key == Key.N)
