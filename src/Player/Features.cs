@@ -1,6 +1,3 @@
-using System.Windows.Forms;
-using System.Windows.Threading;
-
 namespace Player
 {
     public class Features
